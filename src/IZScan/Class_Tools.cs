@@ -1,0 +1,10 @@
+namespace IZScan
+{
+    class MyTools
+    {
+        public MyTools()
+        {
+        }
+
+    }
+}
