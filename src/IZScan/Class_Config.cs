@@ -181,7 +181,7 @@ namespace IZScan
             else
             {
                 value = Default;
-                AddSetting(sectionName, settingName, value.ToString());
+                AddSetting(sectionName, settingName, value ? "1" : "0");
             }
             return value;
         }
