@@ -102,24 +102,15 @@ namespace IZScan
             Config.PrescanSpeed = 350;
             Config.PrescanDelay = 70;
             Config.SaveFile();
+            string saved = File.ReadAllText(path);
 
             Config.LoadFile(NewFile(null));
             Config.LoadFile(path);
+            Config.SaveFile();
 
-            Assert.StartsWith("[GENERAL]", File.ReadAllText(path));
-            Assert.Equal(13, File.ReadAllLines(path).Length);
-            Assert.Equal("COM4", Config.COM);
-            Assert.Equal(400, Config.ScanSpeed);
-            Assert.Equal(450, Config.ReturnSpeed);
-            Assert.Equal(1200, Config.ScanLength_mm);
-            Assert.Equal(1800, Config.TrackLength_mm);
-            Assert.True(Config.Repeat);
-            Assert.Equal(3, Config.RepeatNumber);
-            Assert.Equal(15, Config.RepeatTimeout);
-            Assert.True(Config.Prescan);
-            Assert.Equal(25, Config.PrescanLength_mm);
-            Assert.Equal(350, Config.PrescanSpeed);
-            Assert.Equal(70, Config.PrescanDelay);
+            Assert.Equal("[GENERAL]\r\nCOM=COM4\r\nScanSpeed=400\r\nReturnSpeed=450\r\nScanLength=1200\r\nTrackLength=1800\r\n"
+                + "Repeat=1\r\nRepeatNumber=3\r\nRepeatTimeout=15\r\nPrescan=1\r\nPrescanLength=25\r\nPrescanSpeed=350\r\nPrescanDelay=70\r\n", saved);
+            Assert.Equal(saved, File.ReadAllText(path));
         }
 
         [Fact]
