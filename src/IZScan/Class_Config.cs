@@ -418,6 +418,7 @@ namespace IZScan
                 m_dFirmwareVersion = value;
                 ScanSpeed = m_lScanSpeed;
                 ReturnSpeed = m_lReturnSpeed;
+                PrescanSpeed = m_lPrescanSpeed;
             }
         }
         #endregion properties

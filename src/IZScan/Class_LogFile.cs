@@ -178,8 +178,8 @@ namespace IZScan
 
                 if (fName.Length > 8)
                 {
-                    DateTime.TryParse(String.Format("{0}/{1}/{2}", fName.Substring(0, 4), fName.Substring(4, 2), fName.Substring(6, 2)), out sFileDate);
-                    if (sCurDate.Subtract(sFileDate).Days > _olderThenDays)
+                    if (DateTime.TryParse(String.Format("{0}/{1}/{2}", fName.Substring(0, 4), fName.Substring(4, 2), fName.Substring(6, 2)), out sFileDate)
+                        && sCurDate.Subtract(sFileDate).Days > _olderThenDays)
                     {
                         try
                         {

@@ -122,11 +122,13 @@ namespace IZScan
                 Config.FirmwareVersion = 1.0;
                 Config.ScanSpeed = 500;
                 Config.ReturnSpeed = 600;
+                Config.PrescanSpeed = 700;
                 Assert.Equal(500, Config.ScanSpeed);
 
                 Config.FirmwareVersion = 2.0;
                 Assert.Equal(200, Config.ScanSpeed);
                 Assert.Equal(200, Config.ReturnSpeed);
+                Assert.Equal(200, Config.PrescanSpeed);
                 Config.PrescanSpeed = 300;
                 Assert.Equal(200, Config.PrescanSpeed);
                 Config.ScanSpeed = 150;

@@ -72,10 +72,13 @@ namespace IZScan
             string folder = NewFolder();
             string kept = DaysAgo(folder, 3);
             string deleted = DaysAgo(folder, 4);
+            string settings = Path.Combine(folder, "IZScan.ini");
+            File.WriteAllText(settings, "");
 
             LogFiles.DeleteAllLogs(3);
 
             Assert.True(File.Exists(kept));
+            Assert.True(File.Exists(settings));
             Assert.False(File.Exists(deleted));
         }
     }
