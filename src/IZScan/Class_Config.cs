@@ -15,18 +15,18 @@ namespace IZScan
         private static Hashtable keyPairs = new Hashtable();
         private static string m_strCfgPathFile = "";
         private static string m_strCOM = "COM1";
-        private static long m_lScanSpeed = (long)1000;
-        private static long m_lReturnSpeed = (long)1000;
-        private static long m_lScanLength = (long)20000;
-        private static long m_lTrackLength = (long)20000;
+        private static long m_lScanSpeed = 1000;
+        private static long m_lReturnSpeed = 1000;
+        private static long m_lScanLength = 20000;
+        private static long m_lTrackLength = 20000;
         public static bool Repeat { get; set; } = false;
         public static int RepeatNumber { get; set; } = 2;
         public static int RepeatTimeout { get; set; } = 20;
         public static bool MoveDistance { get; set; } = false;
         private static bool m_bPrescan = false;
-        private static long m_lPrescanLength = (long)0;
-        private static long m_lPrescanDelay = (long)1000;
-        private static long m_lPrescanSpeed = (long)1000;
+        private static long m_lPrescanLength = 0;
+        private static long m_lPrescanDelay = 1000;
+        private static long m_lPrescanSpeed = 1000;
 
         private static double m_dFirmwareVersion = 1.0;
 
@@ -39,10 +39,10 @@ namespace IZScan
         {
             m_strCfgPathFile = "";
             m_strCOM = "COM1";
-            m_lScanSpeed = (long)1000;
-            m_lReturnSpeed = (long)1000;
-            m_lScanLength = (long)20000;
-            m_lTrackLength = (long)20000;
+            m_lScanSpeed = 1000;
+            m_lReturnSpeed = 1000;
+            m_lScanLength = 20000;
+            m_lTrackLength = 20000;
         }
 
         public static void LoadFile(string _FilePath)
@@ -132,7 +132,7 @@ namespace IZScan
             sectionPair.Section = sectionName.ToUpper();
             sectionPair.Key = settingName.ToUpper();
 
-            long value = (long)0;
+            long value = 0;
 
             if (keyPairs.ContainsKey(sectionPair))
             {
@@ -282,7 +282,7 @@ namespace IZScan
             {
                 if (FirmwareVersion >= 2.0)
                 {
-                    m_lScanSpeed = value <= (long)200 ? value : (long)200;
+                    m_lScanSpeed = value <= 200 ? value : 200;
                 }
                 else
                 {
@@ -299,7 +299,7 @@ namespace IZScan
             {
                 if (FirmwareVersion >= 2.0)
                 {
-                    m_lReturnSpeed = value <= (long)200 ? value : (long)200;
+                    m_lReturnSpeed = value <= 200 ? value : 200;
                 }
                 else
                 {
@@ -374,7 +374,7 @@ namespace IZScan
             {
                 if (FirmwareVersion >= 2.0)
                 {
-                    m_lPrescanSpeed = value <= (long)200 ? value : (long)200;
+                    m_lPrescanSpeed = value <= 200 ? value : 200;
                 }
                 else
                 {

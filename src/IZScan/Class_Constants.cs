@@ -16,17 +16,17 @@ namespace IZScan
         public string PRESCAN_DELAY = "PrescanDelay";
         public string PRESCAN_SPEED = "PrescanSpeed";
         public string strCom = "COM1";
-        public long lScanSpeed = (long)1000;
-        public long lReturnSpeed = (long)1000;
-        public long lScanLength = (long)1000;
-        public long lTrackLength = (long)1000;
+        public long lScanSpeed = 1000;
+        public long lReturnSpeed = 1000;
+        public long lScanLength = 1000;
+        public long lTrackLength = 1000;
         public bool bRepeat = false;
         public int iRepeatNumber = 2;
         public int iRepeatTimeout = 20;
         public bool bPrescan = false;
-        public long lPrescanLength = (long)0;
-        public long lPrescanDelay = (long)1000;
-        public long lPrescanSpeed = (long)1000;
+        public long lPrescanLength = 0;
+        public long lPrescanDelay = 1000;
+        public long lPrescanSpeed = 1000;
         public static long MaxLengthTrack = 2000;// mm
     }
 }
